@@ -1,0 +1,10 @@
+namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
+{
+    /// <summary>
+    /// Holds a single string value.
+    /// </summary>
+    public class StringValue
+    {
+        public string Value { get; set; }
+    }
+}
