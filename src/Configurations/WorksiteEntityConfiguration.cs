@@ -28,7 +28,7 @@ WorksiteEntityConfiguration : IEntityTypeConfiguration<WorksiteEntity>
         // same container as its worksite.
         builder
             .HasMany(w => w.Configurations)
-            .WithOne()
+            .WithOne(c => c.Worksite)
             .HasForeignKey(c =>
                 new { c.WorksiteId, c.DataContainerId }
         );

@@ -40,6 +40,8 @@ internal class ConfigurationEntity
   /// </summary>
   public int ConstraintId { get; set; }
 
+  public WorksiteEntity? Worksite { get; set; }
+
   public Guid WorksiteId { get; set; }
 
   /// <summary>

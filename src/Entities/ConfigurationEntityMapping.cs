@@ -107,6 +107,43 @@ internal static class ConfigurationEntityMapping
         return null;
     }
 
+    /// <summary>
+    /// Converts ConfigurationEntity EF entities, loaded with their worksite and constraint, to the
+    /// RegisteredConstraint domain type, keeping their order.
+    /// </summary>
+    /// <param name="values">Values to convert.</param>
+    /// <returns>An enumeration of <see cref="RegisteredConstraint"/>.</returns>
+    public static IEnumerable<RegisteredConstraint> ToRegisteredConstraints(this IEnumerable<ConfigurationEntity> values)
+    {
+        // A null source yields an empty sequence. The result is lazy.
+        if (values is null)
+        {
+            yield break;
+        }
+
+        foreach (var configuration in values)
+        {
+            var worksite = configuration.Worksite!;
+            yield return new RegisteredConstraint
+            {
+                WorksiteCode = worksite.Code,
+                WorksiteName = worksite.Name,
+                WorksiteEndDate = worksite.EndDate,
+                WorksiteStartDate = worksite.StartDate,
+                WorksiteId = worksite.Id,
+                WorksiteIsActive = worksite.IsActive,
+                AssetId = configuration.AssetId,
+                ConfigurationId = configuration.Id,
+                ConfigurationStartDate = configuration.StartDate,
+                ConfigurationEndDate = configuration.EndDate,
+                ConstraintId = configuration.ConstraintId,
+                ConstraintValue = configuration.Value,
+                ConstraintLabel = configuration.Constraint.Label,
+                ConfigurationLabel = configuration.Label,
+                ConstraintConflictGroupID = configuration.Constraint.ConstraintConflictGroupID,
+            };
+        }
+    }
 
     /// <summary>
     /// Converts an enumeration of Configuration domain types to an enumeration of Configuration.

@@ -1,0 +1,6 @@
+namespace Lordetro.Aquadvanced.Worksites.Domain;
+
+public enum SystemStatus
+{
+    Initial
+}

@@ -1,0 +1,6 @@
+namespace Lordetro.Aquadvanced.Worksites.Shared;
+
+public static class ThreadContext
+{
+    public static DateTime UtcNow => DateTime.UtcNow;
+}
