@@ -300,6 +300,7 @@ internal class WorksitesDbContext : DbContext
         modelBuilder.ApplyConfiguration(new WorksiteCustomFieldEntityConfiguration());
         modelBuilder.ApplyConfiguration(new ConfigurationCustomFieldEntityConfiguration());
         modelBuilder.ApplyConfiguration(new ReroutingEntityConfiguration());
+        modelBuilder.ApplyConfiguration(new WorksiteHistoryEntityConfiguration());
 
         // This runs last so that it also reaches DateTime properties added by the configurations
         // above.

@@ -14,5 +14,5 @@ internal class AssetTypeEntity : IReferentialDataEntity<int>
 
     public string AssetCode { get; set; }
 
-    public string CssClassIcon { get; set; }
+    public string? CssClassIcon { get; set; }
 }

@@ -28,7 +28,7 @@ internal class ConfigurationCustomFieldEntity : ICustomFieldEntity
     /// </summary>
     public int? Number { get; set; }
 
-    public string Text { get; set; }
+    public string? Text { get; set; }
 
     public System.DateTime? DateTime { get; set; }
 

@@ -21,5 +21,5 @@ internal class ConfigurationCustomFieldSettingEntity : ICustomFieldSettingEntity
     /// </summary>
     public int? Size { get; set; }
 
-    public string Value { get; set; }
+    public string? Value { get; set; }
 }

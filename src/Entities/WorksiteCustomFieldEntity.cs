@@ -24,7 +24,7 @@ internal class WorksiteCustomFieldEntity : ICustomFieldEntity
     /// </summary>
     public int? Number { get; set; }
 
-    public string Text { get; set; }
+    public string? Text { get; set; }
 
     public System.DateTime? DateTime { get; set; }
 

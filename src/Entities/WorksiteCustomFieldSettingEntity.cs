@@ -22,5 +22,5 @@ internal class WorksiteCustomFieldSettingEntity : ICustomFieldSettingEntity, IRe
     /// </summary>
     public int? Size { get; set; }
 
-    public string Value { get; set; }
+    public string? Value { get; set; }
 }

@@ -11,9 +11,9 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         public Guid Id { get; set; }
         public int DataContainerId { get; set; }
         public string Name { get; set; }
-        public string Code { get; set; }
-        public string CustomReason { get; set; }
-        public string Description { get; set; }
+        public string? Code { get; set; }
+        public string? CustomReason { get; set; }
+        public string? Description { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }
         public string CreationUser { get; set; }
@@ -28,8 +28,8 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         public List<ReroutingEntity> Reroutings { get; set; } = new List<ReroutingEntity>();
         public List<WorksiteCustomFieldEntity> CustomFields { get; set; } = new List<WorksiteCustomFieldEntity>();
         public List<WorksiteHistoryEntity> Histories { get; set; } = new List<WorksiteHistoryEntity>();
-        public string ExternApplication { get; set; }
-        public string ExternId { get; set; }
+        public string? ExternApplication { get; set; }
+        public string? ExternId { get; set; }
         public bool IsActive { get; set; }
     }
 

@@ -12,8 +12,8 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         public int DataContainerId { get; set; }
         public string FieldName { get; set; }
         public string User { get; set; }
-        public string OldValue { get; set; }
-        public string NewValue { get; set; }
+        public string? OldValue { get; set; }
+        public string? NewValue { get; set; }
         public DateTime ModificationDate { get; set; }
     }
 

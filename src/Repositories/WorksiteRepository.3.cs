@@ -8,8 +8,6 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 {
     internal partial class WorksiteRepository : IWorksiteRepository
     {
-        private readonly WorksitesDbContext context;
-
         /// <summary>
         /// Returns work sites of data container 1 whose ExternApplication equals applicationName
         /// exactly; an unmatched name gives an empty sequence, not null.

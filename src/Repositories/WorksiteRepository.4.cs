@@ -1,5 +1,5 @@
 using Microsoft.EntityFrameworkCore;
-using RallavikSystems.Em2s;
+using FendaVia.Em2s;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -13,8 +13,6 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 {
     internal partial class WorksiteRepository : IWorksiteRepository
     {
-        private readonly WorksitesDbContext context;
-
         /// <summary>
         /// Results are read with AsNoTracking, so changing the returned data does not mark anything
         /// in the context for saving.

@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using FendaVia.Em2s.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +7,6 @@ using System.Threading.Tasks;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
-using Lordetro.Aquadvanced.Worksites.Shared.Extension;
-using Lordetro.Aquadvanced.Worksites.Shared.Values;
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 {

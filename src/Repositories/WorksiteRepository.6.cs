@@ -1,19 +1,14 @@
 using Microsoft.EntityFrameworkCore;
-using RallavikSystems.Em2s.Core.Common.Extensions;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
-using Lordetro.Aquadvanced.Worksites.Domain.Models.Common;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using System.Data;
 using System.Linq.Expressions;
-using D = Lordetro.Aquadvanced.Worksites.Domain.Models;
 
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories;
 
 internal partial class WorksiteRepository : IWorksiteRepository
 {
-    private readonly WorksitesDbContext context;
-
     /// <summary>
     /// Iterator method: nothing runs, and the "doesn't contain" exception cannot be thrown, until
     /// the result is enumerated. Every configuration matching both id and container is yielded, and

@@ -5,15 +5,13 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
-using OndeoSystems.Em2s;
+using FendaVia.Em2s;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories;
 
-internal partial class WorksiteRepository(WorksitesDbContext context) : IWorksiteRepository
+internal partial class WorksiteRepository : IWorksiteRepository
 {
-    private readonly WorksitesDbContext context = context;
-
     #region Declarations
 
     private async Task CloneReroutings(

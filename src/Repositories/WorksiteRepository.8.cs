@@ -1,5 +1,5 @@
 using Microsoft.EntityFrameworkCore;
-using RallavikSystems.Em2s;
+using FendaVia.Em2s;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using Lordetro.Aquadvanced.Worksites.Shared;
@@ -8,8 +8,6 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 {
 	internal partial class WorksiteRepository : IWorksiteRepository
 	{
-		private readonly WorksitesDbContext context;
-
 		/// <summary>
 		/// The result is untracked, so changes to it are not saved unless it is attached again.
 		/// </summary>
@@ -134,11 +132,11 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 			}
 		}
 
-		private AssetEntity? GetOrCreateAllAssetHierarchyInTemplateDataContainer(int dataContainerId, Guid assetId)
+		private AssetEntity? GetOrCreateAllAssetHierarchyInTemplateDataContainer(int dataContainerId, Guid searchedAssetId)
 		{
 			// The asset returned is the one for the last id in the path, so the configuration gets
 			// the final link of the chain. An empty path returns null.
-			var assetHierarchyChainIds = context.GetAssetPath(dataContainerId, new[] { assetId }).FirstOrDefault() ?? Array.Empty<Guid>();
+			var assetHierarchyChainIds = context.GetAssetPath(dataContainerId, new[] { searchedAssetId }).FirstOrDefault() ?? Array.Empty<Guid>();
 			AssetEntity? assetTemplate = null;
 			foreach (var id in assetHierarchyChainIds)
 			{

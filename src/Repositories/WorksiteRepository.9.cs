@@ -2,8 +2,8 @@ using Microsoft.EntityFrameworkCore;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
-using OndeoSystems.Em2s;
-using OndeoSystems.Em2s.Execution;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
 using System.Linq.Expressions;
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories;

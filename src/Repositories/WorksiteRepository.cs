@@ -1,6 +1,6 @@
 using Microsoft.EntityFrameworkCore;
-using OndeoSystems.Em2s;
-using OndeoSystems.Em2s.Execution;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Execution;
 using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Exceptions;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;

@@ -169,7 +169,7 @@ internal class StatusRepository : IStatusRepository
         // mapping when none is marked.
         var statusEntity = await context.Status
                                .AsNoTracking()
-                               .Where(s => s.SystemStatusId == SystemStatusEntity.Initial)
+                               .Where(s => s.SystemStatusId == SystemStatus.Initial)
                                .FirstOrDefaultAsync();
 
         return StatusEntityMapping.ToDomain(statusEntity);
