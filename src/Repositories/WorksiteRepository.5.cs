@@ -23,6 +23,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
                 .Include(c => c.Configurations).ThenInclude(c => c.Asset).ThenInclude(a => a.AssetType)
                 .Include(c => c.Configurations).ThenInclude(c => c.Asset).ThenInclude(c => c.Parent)
                 .Include(c => c.Reason)
+                .Include(c => c.Status)
                 .Where(w => w.DataContainerId == -1)
                 .ToListAsync();
             var quantities = GetQuantitiesByWorksiteEntity(worksitesEntity);
