@@ -245,6 +245,12 @@ internal partial class WorksiteRepository(
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, currentDataContainerId);
 		ForceWorksiteToInactive(worksiteEntity, forceWorksiteToInactive);
 		var configurationToUpdate = FindConfigurationInWorksite(worksiteEntity, configurationId, currentDataContainerId).First();
+		// The value arrives in display units, as for an added configuration.
+		var quantity = GetQuantitiesByWorksiteEntity(worksiteEntity).FirstOrDefault(c => configurationToUpdate.Constraint?.QuantityId == c.Key).Value;
+		if (quantity != null)
+		{
+			configurationToUpdate.Value = (decimal?)quantity.ConvertFromDisplayUnit((double?)configurationToUpdate.Value);
+		}
 		// The stored asset id is read without tracking so that it does not clash with the detached
 		// entity attached just below for the same key.
 		var previousAssetId = context.Configurations
