@@ -79,6 +79,10 @@ internal partial class WorksiteRepository : IWorksiteRepository
         var usedAssetIs = new HashSet<Guid>(context.Configurations
             .Where(c => c.DataContainerId == dataContainerId && !removedConfigurationIds.Contains(c.Id))
             .Select(a => a.AssetId));
+        // A configuration changed in this context counts with its new asset, not the stored one.
+        usedAssetIs.AddRange(context.ChangeTracker.Entries<ConfigurationEntity>()
+            .Where(e => e.State != EntityState.Deleted && e.Entity.DataContainerId == dataContainerId)
+            .Select(e => e.Entity.AssetId));
 
         // Assets on the path of a used asset are kept as well, not just the assets configurations
         // point to directly.
