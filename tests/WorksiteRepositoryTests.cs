@@ -97,10 +97,7 @@ public sealed class WorksiteRepositoryTests : IAsyncLifetime
     [Fact]
     public async Task Worksites_with_custom_fields_leave_out_inactive_ones_and_filter_by_system_status()
     {
-        await Create(r.NewWorksite("planned"));
-        var running = r.NewWorksite("running");
-        running.Status = started;
-        await Create(running);
+        await CreatePlannedAndRunning();
         var inactive = r.NewWorksite("inactive");
         inactive.IsActive = false;
         await Create(inactive);
@@ -150,10 +147,7 @@ public sealed class WorksiteRepositoryTests : IAsyncLifetime
     [Fact]
     public async Task Registered_constraints_are_the_configurations_of_overlapping_worksites_by_descending_status()
     {
-        await Create(r.NewWorksite("planned"));
-        var running = r.NewWorksite("running");
-        running.Status = started;
-        await Create(running);
+        await CreatePlannedAndRunning();
         var later = new Worksite("later", Day.AddDays(20), Day.AddDays(30), "tester", Day, r.Planned);
         later.AddConfiguration(new Configuration(Day.AddDays(20), Day.AddDays(21), r.Leaf, "late", r.Closed), false);
         await Create(later);
@@ -318,6 +312,14 @@ public sealed class WorksiteRepositoryTests : IAsyncLifetime
         Assert.Null(await Get(source.Id!.Value, 2));
         Assert.Null(await host.Call<IAssetRepository, Asset?>(p => p.GetById(r.Leaf.Id!.Value, 2)));
         await Assert.ThrowsAsync<ArgumentException>(() => Worksites(p => p.DeleteDataContainer(1)));
+    }
+
+    private async Task CreatePlannedAndRunning()
+    {
+        await Create(r.NewWorksite("planned"));
+        var running = r.NewWorksite("running");
+        running.Status = started;
+        await Create(running);
     }
 
     private static void AssertLimitInDisplayUnit(Worksite worksite)
