@@ -73,6 +73,18 @@ internal partial class WorksiteRepository : IWorksiteRepository
             return registeredConstraints;
         }
 
+        private static void ConvertValueFromDisplayUnit(ConfigurationEntity configuration, Dictionary<Guid, Quantity> quantityByQuantityId)
+        {
+            var quantity = quantityByQuantityId.FirstOrDefault(c => configuration.Constraint?.QuantityId == c.Key).Value;
+            if (quantity != null)
+            {
+                // Constraint values arrive in display units and are converted before storage;
+                // without a matching quantity, the value is stored as received.
+                double? displayValue = quantity.ConvertFromDisplayUnit((double?)configuration.Value);
+                configuration.Value = (decimal?)displayValue;
+            }
+        }
+
         private void ForceWorksiteToInactive(WorksiteEntity worksiteEntity, bool forceWorksiteToInactive)
         {
             // When the flag is false the entity is left untouched.

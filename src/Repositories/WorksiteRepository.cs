@@ -199,14 +199,7 @@ internal partial class WorksiteRepository(
 				dataContainerId: dataContainerId,
 				searchedAssetId: configurationToAdd.AssetId
 			);
-			var quantity = quantityByQuantityId.FirstOrDefault(c => configurationToAdd.Constraint?.QuantityId == c.Key).Value;
-			if (quantity != null)
-			{
-				// Constraint values arrive in display units and are converted before storage;
-				// without a matching quantity, the value is stored as received.
-				double? displayValue = quantity.ConvertFromDisplayUnit((double?)configurationToAdd.Value);
-				configurationToAdd.Value = (decimal?)displayValue;
-			}
+			ConvertValueFromDisplayUnit(configurationToAdd, quantityByQuantityId);
 			context.Entry(configurationToAdd).State = EntityState.Added;
 			if (configurationToAdd.ConfigurationCustomFields != null)
 			{
@@ -245,12 +238,7 @@ internal partial class WorksiteRepository(
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, currentDataContainerId);
 		ForceWorksiteToInactive(worksiteEntity, forceWorksiteToInactive);
 		var configurationToUpdate = FindConfigurationInWorksite(worksiteEntity, configurationId, currentDataContainerId).First();
-		// The value arrives in display units, as for an added configuration.
-		var quantity = GetQuantitiesByWorksiteEntity(worksiteEntity).FirstOrDefault(c => configurationToUpdate.Constraint?.QuantityId == c.Key).Value;
-		if (quantity != null)
-		{
-			configurationToUpdate.Value = (decimal?)quantity.ConvertFromDisplayUnit((double?)configurationToUpdate.Value);
-		}
+		ConvertValueFromDisplayUnit(configurationToUpdate, GetQuantitiesByWorksiteEntity(worksiteEntity));
 		// The stored asset id is read without tracking so that it does not clash with the detached
 		// entity attached just below for the same key.
 		var previousAssetId = context.Configurations
