@@ -48,7 +48,10 @@ public class HostingTests
         using (var context = new WorksitesDbContext(new DbContextOptionsBuilder<WorksitesDbContext>().UseSqlite(created).Options))
         {
             context.Database.EnsureCreated();
-            Assert.Single(new WorksitesDbContext(new DbContextOptionsBuilder<WorksitesDbContext>().UseSqlite(migrated).Options).Database.GetAppliedMigrations());
+        }
+        using (var context = new WorksitesDbContext(new DbContextOptionsBuilder<WorksitesDbContext>().UseSqlite(migrated).Options))
+        {
+            Assert.Single(context.Database.GetAppliedMigrations());
         }
 
         Assert.Equal(Schema(created), Schema(migrated));
