@@ -41,6 +41,17 @@ public sealed class WorksiteRepositoryTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_configuration_without_a_constraint_is_created()
+    {
+        var worksite = r.NewWorksite();
+        worksite.AddConfiguration(new Configuration(Day, Day.AddDays(1), r.Leaf, "free", null!), false);
+
+        var created = await Create(worksite);
+
+        Assert.Null(created.Configurations.Single(c => c.Label == "free").Constraint);
+    }
+
+    [Fact]
     public async Task Update_writes_one_history_row_per_changed_field_and_custom_field_and_applies_them()
     {
         CustomFieldSetting budget = new("budget", "Budget", "Number", null), night = new("night", "Night", "Boolean", null);

@@ -80,10 +80,9 @@ internal static class ConfigurationEntityMapping
 
         if (configuration is not null)
         {
-            // The asset and the custom fields inherit dataContainerId. ConstraintId reads
-            // configuration.Constraint.Id, so a null constraint throws here, while Constraint
-            // itself maps to null. Unit and Constraint navigations are set alongside their foreign
-            // keys.
+            // The asset and the custom fields inherit dataContainerId. A null constraint maps to
+            // a null Constraint and a ConstraintId of 0. Unit and Constraint navigations are set
+            // alongside their foreign keys.
             return new ConfigurationEntity
             {
                 Id = configurationId,
@@ -97,7 +96,7 @@ internal static class ConfigurationEntityMapping
                 Unit = configuration.Unit.ToEntity(),
                 UnitId = configuration.Unit?.Id,
                 Constraint = configuration.Constraint.ToEntity(),
-                ConstraintId = configuration.Constraint.Id.GetValueOrDefault(),
+                ConstraintId = configuration.Constraint?.Id ?? 0,
                 WorksiteId = worksiteId,
                 ConfigurationCustomFields = configuration.CustomFields.ToEntities(configurationId, dataContainerId).ToList()
             };
