@@ -1,5 +1,6 @@
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Tests;
 
@@ -69,6 +70,18 @@ public class ReferentialTests
         Assert.Null(await host.Call<IConstraintRepository, Constraint?>(p => p.GetById(4)));
         Assert.Equal(["Meter", "Pipe", "Valve"], (await host.Call<IAssetTypeRepository, IEnumerable<AssetType?>>(p => p.GetAssetTypes())).Select(t => t!.Label).Order());
         Assert.Equal(["Meter", "Pipe"], (await host.Call<IAssetTypeRepository, IEnumerable<AssetType>>(p => p.GetAssetTypesLinkedToSelectableAssets())).Select(t => t.Label).Order());
+    }
+
+    [Fact]
+    public async Task A_constraint_without_an_asset_type_is_stored()
+    {
+        using var host = new TestHost();
+
+        await host.Call<IConstraintRepository>(p => p.Update([new Constraint("Closed", null!, null, null, null, null, null, null) { Id = 1 }]));
+
+        using var scope = host.Provider.CreateScope();
+        var stored = Assert.Single(scope.ServiceProvider.GetRequiredService<WorksitesDbContext>().Constraints);
+        Assert.Equal(("Closed", 0), (stored.Label, stored.AssetTypeId));
     }
 
     [Fact]

@@ -74,9 +74,8 @@ internal static class ConstraintEntityMapping
             return null;
         }
 
-        // The Unit navigation stays null and only UnitId is written. AssetTypeId reads
-        // constraint.AssetType.Id, so a null asset type throws here even though AssetType itself
-        // would map to null. Unset Ids become 0.
+        // The Unit navigation stays null and only UnitId is written. A null asset type maps to a
+        // null AssetType. Unset Ids become 0.
         return new ConstraintEntity
         {
             Id = constraint.Id.GetValueOrDefault(),
@@ -87,7 +86,7 @@ internal static class ConstraintEntityMapping
             UnitId = constraint.UnitId,
             QuantityId = constraint.QuantityId,
             AssetType = constraint.AssetType.ToEntity(),
-            AssetTypeId = constraint.AssetType.Id.GetValueOrDefault(),
+            AssetTypeId = constraint.AssetType?.Id ?? 0,
             ConstraintConflictGroupID = constraint.ConstraintConflictGroupID
         };
     }
