@@ -121,6 +121,20 @@ public class ReferentialTests
     }
 
     [Fact]
+    public async Task Asset_update_removes_a_missing_child_listed_before_its_missing_parent()
+    {
+        using var host = new TestHost();
+        var r = await Referential.Seed(host);
+        var valve = new Asset("Valve", false) { Id = Guid.NewGuid() };
+        r.Leaf.Parent = valve;
+        await host.Call<IAssetRepository>(p => p.Update([r.Root, r.Middle, r.Leaf, valve]));
+
+        await host.Call<IAssetRepository>(p => p.Update([r.Root, r.Middle]));
+
+        Assert.Null(await host.Call<IAssetRepository, Asset?>(p => p.GetById(r.Leaf.Id!.Value)));
+    }
+
+    [Fact]
     public async Task Custom_field_settings_update_adds_changes_and_removes_the_missing_ones_no_field_uses()
     {
         using var host = new TestHost(null, Referential.Flow);

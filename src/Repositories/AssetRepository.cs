@@ -79,12 +79,13 @@ internal class AssetRepository(WorksitesDbContext context) : IAssetRepository
         foreach (var assetEntity in assetsToRemove)
         {
             // Children are looked up among the stored assets only, so their ParentId is cleared
-            // even when the incoming list still names the removed parent.
+            // even when the incoming list still names the removed parent. A child already marked
+            // Deleted stays deleted.
             var children = existingAssets.Where(a => a.ParentId == assetEntity.Id);
             foreach (var child in children)
             {
                 object? childExist = await context.FindAsync(child.GetType(), child.Id, dataContainerId);
-                if (childExist != null)
+                if (childExist != null && context.Entry(childExist).State != EntityState.Deleted)
                 {
                     var childCanBeUpdated = (AssetEntity)childExist;
                     childCanBeUpdated.ParentId = null;
