@@ -152,8 +152,10 @@ internal class WorksiteHistoryBuilder
             });
         }
 
-        // When there is no Reason navigation, the free-text CustomReason is recorded instead.
-        if (updatedWorksiteEntity.ReasonId != existingWorksiteEntity.ReasonId)
+        // When there is no Reason navigation, the free-text CustomReason is recorded instead, and
+        // without a reason id an edited CustomReason is a change too.
+        if (updatedWorksiteEntity.ReasonId != existingWorksiteEntity.ReasonId
+            || (updatedWorksiteEntity.ReasonId is null && updatedWorksiteEntity.CustomReason != existingWorksiteEntity.CustomReason))
         {
             this.worksiteHistories.Add(new WorksiteHistoryEntity
             {
