@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Microsoft.EntityFrameworkCore.ValueGeneration;
@@ -18,7 +19,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Configurations
 
             // The client makes the Guid, and newid() covers rows inserted without one.
             builder.Property(t => t.Id).HasDefaultValueSql("newid()").HasValueGenerator<GuidValueGenerator>();
-            builder.Property(t => t.DataContainerId).HasDefaultValue(1);
+            builder.Property(t => t.DataContainerId).HasDefaultValue(WorksiteConstants.DefaultDataContainerId);
 
             // The parent must sit in the same data container, since the key shares
             // DataContainerId.

@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Microsoft.EntityFrameworkCore.ValueGeneration;
@@ -20,7 +21,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Configurations
                 .HasValueGenerator<GuidValueGenerator>();
 
             builder.Property(t => t.DataContainerId)
-                .HasDefaultValue(1);
+                .HasDefaultValue(WorksiteConstants.DefaultDataContainerId);
 
             // The asset and custom fields are joined on the container id too, so they never cross
             // containers.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Lordetro.Aquadvanced.Worksites.Application;
 
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 
@@ -65,7 +66,7 @@ internal static class AssetEntityMapping
     /// </summary>
     /// <param name="asset">The <see cref="Lordetro.Aquadvanced.Worksites.Domain.Asset"/>.</param>
     /// <returns>The <see cref="AssetEntity"/> instance.</returns>
-    public static AssetEntity ToEntity(this Domain.Asset asset, int dataContainerId = 1)
+    public static AssetEntity ToEntity(this Domain.Asset asset, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         // A null domain asset maps to null, which also ends the recursive parent conversion.
         if (asset is null)
@@ -82,7 +83,7 @@ internal static class AssetEntityMapping
             Id = asset.Id.Value,
             DataContainerId = dataContainerId,
             Label = asset.Label,
-            Parent = ToEntity(asset.Parent, 1), // NOTE:  Assets are cross-site
+            Parent = ToEntity(asset.Parent, WorksiteConstants.DefaultDataContainerId), // NOTE:  Assets are cross-site
             ParentId = asset.Parent?.Id,
             AssetType = asset.AssetType.ToEntity(),
             AssetTypeId = asset.AssetType?.Id,
@@ -95,7 +96,7 @@ internal static class AssetEntityMapping
     /// </summary>
     /// <param name="values">Values to convert.</param>
     /// <returns>An enumeration of <see cref="AssetEntity"/>.</returns>
-    public static IEnumerable<AssetEntity> ToEntities(this IEnumerable<Domain.Asset> values, int dataContainerId = 1)
+    public static IEnumerable<AssetEntity> ToEntities(this IEnumerable<Domain.Asset> values, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         // A null source yields an empty sequence. The method is lazy, so conversion happens only
         // during enumeration.

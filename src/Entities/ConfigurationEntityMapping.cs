@@ -72,7 +72,7 @@ internal static class ConfigurationEntityMapping
     /// </summary>
     /// <param name="configuration">The <see cref="Configuration"/> instance.</param>
     /// <returns>The <see cref="ConfigurationEntity"/> instance.</returns>
-    public static ConfigurationEntity ToEntity(this Configuration configuration, Guid worksiteId, int dataContainerId = 1)
+    public static ConfigurationEntity ToEntity(this Configuration configuration, Guid worksiteId, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         // The Id is computed before the null check, so the same value is stamped on every custom
         // field entity below.

@@ -1,5 +1,6 @@
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
 {
+    using Lordetro.Aquadvanced.Worksites.Application;
     using Domain = Lordetro.Aquadvanced.Worksites.Domain;
 
     /// <summary>
@@ -48,7 +49,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         /// <summary>
         /// The container id defaults to 1, matching the column default used by the other tables.
         /// </summary>
-        public static ReroutingEntity ToEntity(this Domain.Rerouting rerouting, Guid worksiteId, int dataContainerId = 1)
+        public static ReroutingEntity ToEntity(this Domain.Rerouting rerouting, Guid worksiteId, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
         {
             // Id is read before the null check, so a null rerouting yields Guid.Empty here, but
             // the method then returns null anyway.

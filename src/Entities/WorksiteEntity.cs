@@ -1,6 +1,7 @@
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
 {
     using FendaVia.Em2s;
+    using Lordetro.Aquadvanced.Worksites.Application;
     using Domain = Lordetro.Aquadvanced.Worksites.Domain;
 
     /// <summary>
@@ -102,7 +103,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         /// line up.
         /// </summary>
         public static WorksiteEntity ToEntity(this Domain.Worksite worksite
-            , int dataContainerId = 1
+            , int dataContainerId = WorksiteConstants.DefaultDataContainerId
             )
         {
             // Reading the id before the null check gives Guid.Empty for null, though null is

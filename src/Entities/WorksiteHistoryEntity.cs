@@ -1,5 +1,6 @@
 namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
 {
+    using Lordetro.Aquadvanced.Worksites.Application;
     using Domain = Lordetro.Aquadvanced.Worksites.Domain;
 
     /// <summary>
@@ -73,7 +74,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
         /// </summary>
         public static IEnumerable<WorksiteHistoryEntity> ToEntities(this IEnumerable<Domain.WorksiteHistory> values
             , Guid worksiteId
-            , int dataContainerId = 1
+            , int dataContainerId = WorksiteConstants.DefaultDataContainerId
             )
         {
             if (values == null) yield break;

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -12,12 +13,12 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories;
 /// </summary>
 internal class AssetRepository(WorksitesDbContext context) : IAssetRepository
 {
-    public async Task<IEnumerable<Asset>> GetSelectableAssets(int dataContainerId = 1)
+    public async Task<IEnumerable<Asset>> GetSelectableAssets(int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         return AssetEntityMapping.ToDomain(await GetQuery().Where(a => a.IsSelectable && a.DataContainerId == dataContainerId).AsNoTracking().ToListAsync());
     }
 
-    public async Task<Asset?> GetById(Guid assetId, int dataContainerId = 1)
+    public async Task<Asset?> GetById(Guid assetId, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         return AssetEntityMapping.ToDomain(await GetQuery().AsNoTracking().FirstOrDefaultAsync(a => a.Id == assetId && a.DataContainerId == dataContainerId));
     }
@@ -36,7 +37,7 @@ internal class AssetRepository(WorksitesDbContext context) : IAssetRepository
             .Include(a => a.Parent!).ThenInclude(a => a.Parent!).ThenInclude(a => a.Parent!).ThenInclude(a => a.Parent!).ThenInclude(a => a.AssetType);
     }
 
-    public async Task Update(IEnumerable<Asset> assets, int dataContainerId = 1)
+    public async Task Update(IEnumerable<Asset> assets, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         List<AssetEntity> assetsEntities = AssetEntityMapping.ToEntities(assets, dataContainerId).ToList();
         // These rows are tracked, so the ones left out of the incoming list can be marked Deleted

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using FendaVia.Em2s;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -15,7 +16,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         public async Task<IEnumerable<Worksite>> GetApplicationWorksites(string applicationName)
         {
             var worksitesEntities = await context.Worksites
-                .Where(w => w.DataContainerId == 1)
+                .Where(w => w.DataContainerId == WorksiteConstants.DefaultDataContainerId)
                 .Include(w => w.Operator)
                 .Include(w => w.Reason)
                 .Include(w => w.Status)

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using FendaVia.Em2s;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -22,7 +23,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
             // Only worksites in data container 1 are listed. A worksite matches when its whole
             // span lies inside the range: with a range of 1 to 31 March, a work running 28 March
             // to 2 April is left out.
-            var entities = await context.Worksites.Where(w => w.DataContainerId == 1)
+            var entities = await context.Worksites.Where(w => w.DataContainerId == WorksiteConstants.DefaultDataContainerId)
                                                   .Include(w => w.Operator)
                                                   .Include(w => w.Reason)
                                                   .Include(w => w.Status)
@@ -49,8 +50,8 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         /// </summary>
         public async Task DeleteDataContainer(int dataContainerId)
         {
-            if (dataContainerId == 1)
-                throw new ArgumentException($"Data container with id {1} cannot be deleted");
+            if (dataContainerId == WorksiteConstants.DefaultDataContainerId)
+                throw new ArgumentException($"Data container with id {WorksiteConstants.DefaultDataContainerId} cannot be deleted");
             context.WorksitesHistory.RemoveRange(context.WorksitesHistory.Where(wcf => wcf.DataContainerId == dataContainerId));
             context.ConfigurationCustomFields.RemoveRange(context.ConfigurationCustomFields.Where(wcf => wcf.DataContainerId == dataContainerId));
             context.WorksiteCustomFields.RemoveRange(context.WorksiteCustomFields.Where(wcf => wcf.DataContainerId == dataContainerId));
@@ -67,7 +68,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         /// not copied. Throws InvalidOperationException when no worksite has this id in the given
         /// container.
         /// </summary>
-        public async Task<Worksite> CreateWorksiteTemplate(Guid worksiteId, string userName, int dataContainerId = 1)
+        public async Task<Worksite> CreateWorksiteTemplate(Guid worksiteId, string userName, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
         {
 			WorksiteEntity existingWorksite = await GetEntityById(worksiteId, dataContainerId);
 			if (existingWorksite == null) throw new InvalidOperationException("Worksite not found");
@@ -80,7 +81,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
                 CreationDate = ThreadContext.UtcNow,
                 CreationUser = userName,
                 CustomReason = existingWorksite.CustomReason,
-                DataContainerId = -1,
+                DataContainerId = WorksiteConstants.TemplateDataContainerId,
                 EndDate = existingWorksite.EndDate,
                 Name = existingWorksite.Name,
                 Reason = existingWorksite.ReasonId.HasValue ? await context.Reasons.FindAsync(existingWorksite.ReasonId) : null,

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using FendaVia.Em2s;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
 using Lordetro.Aquadvanced.Worksites.Shared;
@@ -114,12 +115,12 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 				{
 					// A new id stops the copy from clashing with the source configuration's key.
 					configuration.Id = Guid.NewGuid();
-					configuration.DataContainerId = -1;
+					configuration.DataContainerId = WorksiteConstants.TemplateDataContainerId;
 					configuration.Asset = asset;
 					configuration.ConfigurationCustomFields = configuration.ConfigurationCustomFields?.Select(cf =>
 					{
 						cf.CustomFieldSetting = context.ConfigurationCustomFieldsSettings.Find(cf.CustomFieldSettingId);
-						cf.DataContainerId = -1;
+						cf.DataContainerId = WorksiteConstants.TemplateDataContainerId;
 						return cf;
 					}).ToList();
 					configuration.Constraint = context.Constraints.Find(configuration.ConstraintId);
@@ -143,7 +144,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 				// The key is the asset id plus the container, so the template copy keeps the
 				// source id and differs only by container -1. Find also sees assets added earlier
 				// in this context, so an asset shared by several paths is added only once.
-				assetTemplate = context.Assets.Find(id, -1);
+				assetTemplate = context.Assets.Find(id, WorksiteConstants.TemplateDataContainerId);
 				if (assetTemplate is null)
 				{
 					// Assumes every id in the path exists in the source container; a missing one
@@ -152,7 +153,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 					assetTemplate = new AssetEntity
 					{
 						Id = foundAsset.Id,
-						DataContainerId = -1,
+						DataContainerId = WorksiteConstants.TemplateDataContainerId,
 						AssetTypeId = foundAsset.AssetTypeId,
 						IsSelectable = foundAsset.IsSelectable,
 						Label = foundAsset.Label,

@@ -18,7 +18,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories;
 
 internal partial class WorksiteRepository : IWorksiteRepository
 {
-    public async Task<IEnumerable<Worksite>> GetWorksites(DateTime startDate, DateTime endDate, int dataContainerId = 1)
+    public async Task<IEnumerable<Worksite>> GetWorksites(DateTime startDate, DateTime endDate, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
        // Stored dates are compared as UTC. A Kind=Unspecified value is treated as local time and
        // shifted, and a Kind=Utc value is left unchanged.
@@ -67,7 +67,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
     /// <summary>
     /// Wraps the arguments into criteria. A null status list is passed on unchanged.
     /// </summary>
-    public Task<IEnumerable<Worksite>> GetWorksitesWithCustomFields(DateTime startDate, DateTime endDate, List<SystemStatus>? systemStatus = null, int dataContainerId = 1)
+    public Task<IEnumerable<Worksite>> GetWorksitesWithCustomFields(DateTime startDate, DateTime endDate, List<SystemStatus>? systemStatus = null, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         var criteria = new WorksiteQueryCriteria
         {
@@ -83,7 +83,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
     /// Loads the works matching the criteria, with operator, reason, status, reroutings and custom
     /// fields and their settings, for the given data container.
     /// </summary>
-    public async Task<IEnumerable<Worksite>> GetWorksitesWithCustomFields(WorksiteQueryCriteria criteria, int dataContainerId = 1)
+    public async Task<IEnumerable<Worksite>> GetWorksitesWithCustomFields(WorksiteQueryCriteria criteria, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         var worksites = await BuildWorksiteQuery(criteria, dataContainerId)
             .Include(w => w.Operator)
@@ -109,7 +109,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
     /// container whose period overlaps the requested range. Rows are ordered by descending status
     /// id, so callers see higher status ids first.
     /// </summary>
-    public async Task<List<RegisteredConstraint>> GetRegisteredConstraints(DateTime startDate, DateTime endDate, int dataContainerId = 1)
+    public async Task<List<RegisteredConstraint>> GetRegisteredConstraints(DateTime startDate, DateTime endDate, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
     {
         var utcStartDate = startDate.ToUniversalTime();
         var utcEndDate = endDate.ToUniversalTime();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using FendaVia.Em2s;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -71,7 +72,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
     {
         // Purging applies only to the template data container, identified by -1; any other id
         // leaves assets untouched.
-        if (dataContainerId != -1)
+        if (dataContainerId != WorksiteConstants.TemplateDataContainerId)
             return;
 
         // Configurations about to be removed are excluded, so assets used only by them count as

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Ports;
 using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities;
@@ -24,7 +25,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
                 .Include(c => c.Configurations).ThenInclude(c => c.Asset).ThenInclude(c => c.Parent)
                 .Include(c => c.Reason)
                 .Include(c => c.Status)
-                .Where(w => w.DataContainerId == -1)
+                .Where(w => w.DataContainerId == WorksiteConstants.TemplateDataContainerId)
                 .ToListAsync();
             var quantities = GetQuantitiesByWorksiteEntity(worksitesEntity);
             return WorksiteEntityMapping.ToDomain(worksitesEntity, quantities, true);

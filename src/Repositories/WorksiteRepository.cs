@@ -17,7 +17,7 @@ internal partial class WorksiteRepository(
 	private readonly WorksitesDbContext context = context;
 	private readonly IEntityStore entityStore = entityStore;
 
-	public async Task<Worksite> Create(Worksite worksite, int dataContainerId = 1)
+	public async Task<Worksite> Create(Worksite worksite, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		return await Create(worksite, true, dataContainerId);
 	}
@@ -26,7 +26,7 @@ internal partial class WorksiteRepository(
 	/// When commit is false, the entities are only tracked and the caller must call SaveChanges;
 	/// the domain object is still built from the unsaved entity.
 	/// </summary>
-	private async Task<Worksite> Create(Worksite worksite, bool commit, int dataContainerId = 1)
+	private async Task<Worksite> Create(Worksite worksite, bool commit, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		WorksiteEntity worksiteEntity = WorksiteEntityMapping
 			.ToEntity(worksite, dataContainerId);
@@ -60,7 +60,7 @@ internal partial class WorksiteRepository(
 		var quantityByQuantityId = GetQuantitiesByWorksiteEntity(worksiteEntity);
 		// A data container id of -1 is the template container, which the mapping is told about
 		// through the last argument.
-		return WorksiteEntityMapping.ToDomain(worksiteEntity, quantityByQuantityId, dataContainerId == -1);
+		return WorksiteEntityMapping.ToDomain(worksiteEntity, quantityByQuantityId, dataContainerId == WorksiteConstants.TemplateDataContainerId);
 	}
 
 	public async Task SynchronizeWorksitesAndConfigurations(SynchronizesContext context)
@@ -79,7 +79,7 @@ internal partial class WorksiteRepository(
 		}
 		foreach (var worksite in context.WorksitesToDelete)
 		{
-			var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, 1);
+			var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, WorksiteConstants.DefaultDataContainerId);
 			this.context.Entry(worksiteEntity).State = EntityState.Deleted;
 		}
 		await DeleteWorksiteConfigurationsOnSynchronize(context.DeletedConfigurationIds);
@@ -88,7 +88,7 @@ internal partial class WorksiteRepository(
 		await this.context.SaveChangesAsync();
 	}
 
-	private async Task UpdateOnSynchronize(Worksite worksite, string userName, int dataContainerId = 1)
+	private async Task UpdateOnSynchronize(Worksite worksite, string userName, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		// The stored worksite is loaded first so history can compare old and new values before the
 		// new state is attached.
@@ -106,7 +106,7 @@ internal partial class WorksiteRepository(
 
 	private void AddWorksiteConfigurationsOnSynchronize(Worksite worksite)
 	{
-		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, 1);
+		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, WorksiteConstants.DefaultDataContainerId);
 		// Only configurations without an id are added during sync; existing ones are left to the
 		// worksite update.
 		List<ConfigurationEntity> addedConfigurations = worksiteEntity.Configurations
@@ -151,14 +151,14 @@ internal partial class WorksiteRepository(
 		}
 	}
 
-	public async Task<Worksite> GetById(Guid worksiteId, int dataContainerId = 1)
+	public async Task<Worksite> GetById(Guid worksiteId, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		var entity = await GetEntityById(worksiteId, dataContainerId);
 		var quantityByQuantityId = GetQuantitiesByWorksiteEntity(entity);
-		return WorksiteEntityMapping.ToDomain(entity, quantityByQuantityId, dataContainerId == -1);
+		return WorksiteEntityMapping.ToDomain(entity, quantityByQuantityId, dataContainerId == WorksiteConstants.TemplateDataContainerId);
 	}
 
-	public async Task Update(Worksite worksite, string userName, int dataContainerId = 1)
+	public async Task Update(Worksite worksite, string userName, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		WorksiteEntity? existingWorksiteEntity = await GetEntityById(worksite.Id!.Value, dataContainerId).ConfigureAwait(false);
 		if (existingWorksiteEntity == null)
@@ -175,14 +175,14 @@ internal partial class WorksiteRepository(
 
 	public async Task<IReadOnlyCollection<Configuration>> AddWorksiteConfigurations(
 		Worksite worksite,
-		int dataContainerId = 1,
+		int dataContainerId = WorksiteConstants.DefaultDataContainerId,
 		bool isTemplate = false,
 		bool forceWorksiteToInactive = false
 	)
 	{
 		// Templates are always stored in data container -1, whatever container the caller passed
 		// in.
-		var currentDataContainerId = isTemplate ? -1 : dataContainerId;
+		var currentDataContainerId = isTemplate ? WorksiteConstants.TemplateDataContainerId : dataContainerId;
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, currentDataContainerId);
 		ForceWorksiteToInactive(worksiteEntity, forceWorksiteToInactive);
 
@@ -213,7 +213,7 @@ internal partial class WorksiteRepository(
 
 	public async Task<Rerouting> AddWorksiteRerouting(
 		Worksite worksite,
-		int dataContainerId = 1
+		int dataContainerId = WorksiteConstants.DefaultDataContainerId
 	)
 	{
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, dataContainerId);
@@ -229,12 +229,12 @@ internal partial class WorksiteRepository(
 	public async Task UpdateWorksiteConfiguration(
 		Worksite worksite,
 		Guid configurationId,
-		int dataContainerId = 1,
+		int dataContainerId = WorksiteConstants.DefaultDataContainerId,
 		bool isTemplate = false,
 		bool forceWorksiteToInactive = false
 	)
 	{
-		var currentDataContainerId = isTemplate ? -1 : dataContainerId;
+		var currentDataContainerId = isTemplate ? WorksiteConstants.TemplateDataContainerId : dataContainerId;
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, currentDataContainerId);
 		ForceWorksiteToInactive(worksiteEntity, forceWorksiteToInactive);
 		var configurationToUpdate = FindConfigurationInWorksite(worksiteEntity, configurationId, currentDataContainerId).First();
@@ -262,7 +262,7 @@ internal partial class WorksiteRepository(
 		await context.SaveChangesAsync().ConfigureAwait(false);
 	}
 
-	public async Task UpdateWorksiteRerouting(Worksite worksite, Guid reroutingId, int dataContainerId = 1)
+	public async Task UpdateWorksiteRerouting(Worksite worksite, Guid reroutingId, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		var toUpdate = FindReroutingInWorksite(WorksiteEntityMapping.ToEntity(worksite, dataContainerId), reroutingId, dataContainerId);
 
@@ -270,7 +270,7 @@ internal partial class WorksiteRepository(
 		await context.SaveChangesAsync().ConfigureAwait(false);
 	}
 
-	public async Task DeleteWorksiteConfigurations(Worksite worksite, int dataContainerId = 1)
+	public async Task DeleteWorksiteConfigurations(Worksite worksite, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		//Get worksite from the database in order to get Configuration
 		WorksiteEntity foundWorksite = await GetEntityById(worksite.Id!.Value, dataContainerId) ?? throw new InvalidOperationException("Worksite not found");
@@ -292,7 +292,7 @@ internal partial class WorksiteRepository(
 
 		await context.SaveChangesAsync().ConfigureAwait(false);
 	}
-	public async Task DeleteWorksiteReroutings(Worksite worksite, int dataContainerId = 1)
+	public async Task DeleteWorksiteReroutings(Worksite worksite, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		//Get worksite from the database in order to get Reroutings
 		WorksiteEntity foundWorksite = await GetEntityById(worksite.Id!.Value, dataContainerId) ?? throw new InvalidOperationException("Worksite not found");
@@ -309,7 +309,7 @@ internal partial class WorksiteRepository(
 		await context.SaveChangesAsync().ConfigureAwait(false);
 	}
 
-	public async Task Delete(Worksite worksite, int dataContainerId = 1)
+	public async Task Delete(Worksite worksite, int dataContainerId = WorksiteConstants.DefaultDataContainerId)
 	{
 		var worksiteEntity = WorksiteEntityMapping.ToEntity(worksite, dataContainerId);
 		context.Entry(worksiteEntity).State = EntityState.Deleted;

@@ -4,9 +4,9 @@ namespace Lordetro.Aquadvanced.Worksites.Application.Ports;
 
 public interface IAssetRepository
 {
-    Task<IEnumerable<Asset>> GetSelectableAssets(int dataContainerId = 1);
+    Task<IEnumerable<Asset>> GetSelectableAssets(int dataContainerId = WorksiteConstants.DefaultDataContainerId);
 
-    Task<Asset?> GetById(Guid assetId, int dataContainerId = 1);
+    Task<Asset?> GetById(Guid assetId, int dataContainerId = WorksiteConstants.DefaultDataContainerId);
 
-    Task Update(IEnumerable<Asset> assets, int dataContainerId = 1);
+    Task Update(IEnumerable<Asset> assets, int dataContainerId = WorksiteConstants.DefaultDataContainerId);
 }
