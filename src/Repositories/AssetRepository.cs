@@ -47,8 +47,8 @@ internal class AssetRepository(WorksitesDbContext context) : IAssetRepository
         HashSet<Guid> newAssetsIds = [];
         foreach (var assetEntity in assetsEntities)
         {
-            AssetEntity? i = existingAssets.Find(s => s.Id == assetEntity.Id);
-            if (i == null)
+            AssetEntity? existingAsset = existingAssets.Find(s => s.Id == assetEntity.Id);
+            if (existingAsset == null)
             {
                 context.Entry(assetEntity).State = EntityState.Added;
             }
@@ -56,11 +56,11 @@ internal class AssetRepository(WorksitesDbContext context) : IAssetRepository
             {
                 // Key order is Id then DataContainerId; the tracked row is found here, so
                 // SetValues copies incoming values onto it instead of attaching a second instance.
-                object? e = await context.FindAsync(i.GetType(), i.Id, i.DataContainerId);
-                if (e != null)
+                object? trackedAsset = await context.FindAsync(existingAsset.GetType(), existingAsset.Id, existingAsset.DataContainerId);
+                if (trackedAsset != null)
                 {
-                    context.Entry(e).CurrentValues.SetValues(assetEntity);
-                    context.Entry(e).State = EntityState.Modified;
+                    context.Entry(trackedAsset).CurrentValues.SetValues(assetEntity);
+                    context.Entry(trackedAsset).State = EntityState.Modified;
                 }
             }
 

@@ -26,8 +26,8 @@ internal class AssetTypeRepository(WorksitesDbContext context) : IAssetTypeRepos
         // Read untracked, so the removal below attaches these instances as Deleted.
         List<AssetTypeEntity> existingAssetTypes = await context.AssetTypes.AsNoTracking().ToListAsync();
 
-        ReferentialDataHandler<int> stationReferentialDataHandler = new(context, assetTypesEntities, existingAssetTypes);
-        stationReferentialDataHandler.AddOrUpdateReferentialData();
+        ReferentialDataHandler<int> referentialDataHandler = new(context, assetTypesEntities, existingAssetTypes);
+        referentialDataHandler.AddOrUpdateReferentialData();
 
         // Types missing from the incoming list are deleted only if no asset or constraint still
         // uses them; the rest stay stored.

@@ -21,14 +21,14 @@ internal class ConfigurationCustomFieldSettingRepository : IConfigurationCustomF
 
     public async Task Update(IEnumerable<CustomFieldSetting> configurationsCustomFieldsSettings)
     {
-        var worksiteCustomFieldsSettingsEntities =
+        var configurationCustomFieldsSettingsEntities =
             ConfigurationCustomFieldSettingEntityMapping.ToConfigurationCustomFieldsSettingsEntities(configurationsCustomFieldsSettings).ToList();
         // Loaded tracked, unlike constraints, so the handler works on entities the context already
         // follows.
-        var existingWorksiteCustomFieldsSettings = await context.ConfigurationCustomFieldsSettings.ToListAsync();
+        var existingConfigurationCustomFieldsSettings = await context.ConfigurationCustomFieldsSettings.ToListAsync();
         // The custom field set is passed so the handler can reach the fields belonging to each
         // setting.
-        var customFieldsSettingsHandler = new CustomFieldsSettingsHandler<ConfigurationCustomFieldEntity>(context, context.ConfigurationCustomFields, worksiteCustomFieldsSettingsEntities, existingWorksiteCustomFieldsSettings);
+        var customFieldsSettingsHandler = new CustomFieldsSettingsHandler<ConfigurationCustomFieldEntity>(context, context.ConfigurationCustomFields, configurationCustomFieldsSettingsEntities, existingConfigurationCustomFieldsSettings);
         await customFieldsSettingsHandler.UpdateCustomFieldsSettings();
         // The handler only stages changes; they are written here in one save.
         await context.SaveChangesAsync();

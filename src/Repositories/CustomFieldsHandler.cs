@@ -25,15 +25,15 @@ internal class CustomFieldsHandler
     {
         if (customFields.Any())
         {
-            AddOrUpdateWorksiteCustomFields();
+            AddOrUpdateCustomFields();
         }
 
         // Runs even when the incoming set is empty, so an empty update marks every existing custom
         // field for deletion.
-        RemoveCustomsFieldsToDelete();
+        RemoveCustomFieldsToDelete();
     }
 
-    private void AddOrUpdateWorksiteCustomFields()
+    private void AddOrUpdateCustomFields()
     {
         foreach (ICustomFieldEntity? customField in customFields)
         {
@@ -54,7 +54,7 @@ internal class CustomFieldsHandler
         }
     }
 
-    private void RemoveCustomsFieldsToDelete()
+    private void RemoveCustomFieldsToDelete()
     {
         // Materialised once, so each Contains call in the filter below does not enumerate the
         // incoming set again.

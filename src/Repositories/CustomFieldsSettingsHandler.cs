@@ -67,21 +67,21 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
 
             // Removal runs even when no settings were supplied, so an empty input deletes every
             // existing setting that no field references.
-            await RemoveCustomsFieldsSettingsToDeleteAndCustomFieldsAssociated();
+            await RemoveCustomFieldsSettingsToDeleteAndCustomFieldsAssociated();
         }
 
         /// <summary>
-        /// Removes obsolete custom field settings and their associated worksite custom fields
+        /// Removes obsolete custom field settings and their associated custom fields
         /// This ensures data consistency when configuration changes
         /// </summary>
         /// <returns>Task that completes when removal is done</returns>
-        private async Task RemoveCustomsFieldsSettingsToDeleteAndCustomFieldsAssociated()
+        private async Task RemoveCustomFieldsSettingsToDeleteAndCustomFieldsAssociated()
         {
             // Find settings that should be removed (not needed anymore)
-            List<ICustomFieldSettingEntity> customFieldsSettingsToRemove = await FindWorksiteCustomFieldsSettingsToRemove();
+            List<ICustomFieldSettingEntity> customFieldsSettingsToRemove = await FindCustomFieldsSettingsToRemove();
 
-            // Remove associated worksite custom fields first (to maintain referential integrity)
-            await RemoveWorksiteCustomFieldsAssociatedToSettings(customFieldsSettingsToRemove);
+            // Remove associated custom fields first (to maintain referential integrity)
+            await RemoveCustomFieldsAssociatedToSettings(customFieldsSettingsToRemove);
 
             // Remove the obsolete settings
             context.RemoveRange(customFieldsSettingsToRemove);
@@ -93,7 +93,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         /// and are not being used by any custom fields
         /// </summary>
         /// <returns>List of custom field settings to remove</returns>
-        private async Task<List<ICustomFieldSettingEntity>> FindWorksiteCustomFieldsSettingsToRemove()
+        private async Task<List<ICustomFieldSettingEntity>> FindCustomFieldsSettingsToRemove()
         {
             // Get IDs of settings currently used by custom fields
             var usedCustomFieldSettingIds = await customFieldsDbSet.Select(f => f.CustomFieldSettingId).Distinct().ToArrayAsync();
@@ -117,7 +117,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         /// </summary>
         /// <param name="customFieldsSettingsToRemove">Settings that are being removed and whose custom fields need cleanup</param>
         /// <returns>Task that completes when cleanup is done</returns>
-        private async Task RemoveWorksiteCustomFieldsAssociatedToSettings(IEnumerable<ICustomFieldSettingEntity> customFieldsSettingsToRemove)
+        private async Task RemoveCustomFieldsAssociatedToSettings(IEnumerable<ICustomFieldSettingEntity> customFieldsSettingsToRemove)
         {
             // Materialised as a list so EF Core can translate Contains into a SQL IN clause; an
             // empty list matches no rows.

@@ -26,8 +26,8 @@ internal class UnitRepository(WorksitesDbContext context) : IUnitRepository
         // reflects the stored state rather than the additions made next.
         var existingUnits = (await GetUnitsEntities()).ToList();
 
-        var rhd = new ReferentialDataHandler<int>(context, unitsEntities, existingUnits);
-        rhd.AddOrUpdateReferentialData();
+        var referentialDataHandler = new ReferentialDataHandler<int>(context, unitsEntities, existingUnits);
+        referentialDataHandler.AddOrUpdateReferentialData();
 
         await RemoveUnitsNotLinkedToWorksiteConfiguration(unitsEntities, existingUnits);
 

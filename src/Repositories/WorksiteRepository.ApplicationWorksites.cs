@@ -30,9 +30,9 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
                 .ToListAsync();
 
             // Computed after loading so quantities come from the already included configurations.
-            Dictionary<Guid, Quantity> quantitiesByWorksiteEntity = GetQuantitiesByWorksiteEntity(worksitesEntities);
+            Dictionary<Guid, Quantity> quantityByQuantityId = GetQuantitiesByWorksiteEntity(worksitesEntities);
 
-            return worksitesEntities.ToDomain(quantitiesByWorksiteEntity, false);
+            return worksitesEntities.ToDomain(quantityByQuantityId, false);
         }
     }
 }

@@ -52,13 +52,13 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
         {
             if (dataContainerId == WorksiteConstants.DefaultDataContainerId)
                 throw new ArgumentException($"Data container with id {WorksiteConstants.DefaultDataContainerId} cannot be deleted");
-            context.WorksitesHistory.RemoveRange(context.WorksitesHistory.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.ConfigurationCustomFields.RemoveRange(context.ConfigurationCustomFields.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.WorksiteCustomFields.RemoveRange(context.WorksiteCustomFields.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.Configurations.RemoveRange(context.Configurations.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.Reroutings.RemoveRange(context.Reroutings.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.Assets.RemoveRange(context.Assets.Where(wcf => wcf.DataContainerId == dataContainerId));
-            context.Worksites.RemoveRange(context.Worksites.Where(wcf => wcf.DataContainerId == dataContainerId));
+            context.WorksitesHistory.RemoveRange(context.WorksitesHistory.Where(e => e.DataContainerId == dataContainerId));
+            context.ConfigurationCustomFields.RemoveRange(context.ConfigurationCustomFields.Where(e => e.DataContainerId == dataContainerId));
+            context.WorksiteCustomFields.RemoveRange(context.WorksiteCustomFields.Where(e => e.DataContainerId == dataContainerId));
+            context.Configurations.RemoveRange(context.Configurations.Where(e => e.DataContainerId == dataContainerId));
+            context.Reroutings.RemoveRange(context.Reroutings.Where(e => e.DataContainerId == dataContainerId));
+            context.Assets.RemoveRange(context.Assets.Where(e => e.DataContainerId == dataContainerId));
+            context.Worksites.RemoveRange(context.Worksites.Where(e => e.DataContainerId == dataContainerId));
             await context.SaveChangesAsync();
         }
 

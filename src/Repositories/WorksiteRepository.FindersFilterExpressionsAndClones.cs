@@ -93,11 +93,11 @@ internal partial class WorksiteRepository : IWorksiteRepository
         // sees.
         var convertedList = Expression.Convert(Expression.Constant(list), listType);
 
-        var list_is_null = Expression.Equal(convertedList, nullParameter);
-        var list_is_empty = Expression.Equal(Expression.Property(convertedList, nameof(List<TP>.Count)), Expression.Constant(0));
-        var list_contains = Expression.Call(convertedList, nameof(List<TP>.Contains), null, Expression.Invoke(propertyGetter, item));
+        var listIsNull = Expression.Equal(convertedList, nullParameter);
+        var listIsEmpty = Expression.Equal(Expression.Property(convertedList, nameof(List<TP>.Count)), Expression.Constant(0));
+        var listContains = Expression.Call(convertedList, nameof(List<TP>.Contains), null, Expression.Invoke(propertyGetter, item));
 
-        return Expression.OrElse(list_is_null, Expression.OrElse(list_is_empty, list_contains));
+        return Expression.OrElse(listIsNull, Expression.OrElse(listIsEmpty, listContains));
     }
 
     /// <summary>
@@ -105,11 +105,11 @@ internal partial class WorksiteRepository : IWorksiteRepository
     /// or empty list and a null date each leave that filter off. Results are untracked, so changes
     /// to them are not saved.
     /// </summary>
-    private async Task<List<ConfigurationEntity>> GetWorksiteConfigurationAsync(WorksiteQueryCriteria criteria, IEnumerable<WorksiteEntity> worksites, int datacontainerId)
+    private async Task<List<ConfigurationEntity>> GetWorksiteConfigurationAsync(WorksiteQueryCriteria criteria, IEnumerable<WorksiteEntity> worksites, int dataContainerId)
     {
         var worksiteIds = worksites.Select(w => w.Id);
 
-        var configQuery = context.Configurations.Where(configuration => configuration.DataContainerId == datacontainerId
+        var configQuery = context.Configurations.Where(configuration => configuration.DataContainerId == dataContainerId
                         && worksiteIds.Contains(configuration.WorksiteId));
 
         if (criteria.AssetIds?.Any() == true)
@@ -134,11 +134,11 @@ internal partial class WorksiteRepository : IWorksiteRepository
             configQuery = configQuery.Where(configuration => configuration.StartDate <= maxDate);
         }
 
-        var configurations = await configQuery.Include(conf => conf.Asset).ThenInclude(@field => @field.AssetType)
+        var configurations = await configQuery.Include(conf => conf.Asset).ThenInclude(asset => asset.AssetType)
             .Include(conf => conf.Constraint).ThenInclude(constraint => constraint.AssetType)
             .Include(conf => conf.Unit)
             .Include(conf => conf.ConfigurationCustomFields)
-            .ThenInclude(@field => @field.CustomFieldSetting)
+            .ThenInclude(field => field.CustomFieldSetting)
             .AsNoTracking().ToListAsync().ConfigureAwait(false);
 
         // Custom-field ids trim each loaded configuration's custom-field list in memory after the
@@ -149,7 +149,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
             foreach (var config in configurations)
             {
                 config.ConfigurationCustomFields = config.ConfigurationCustomFields?
-                    .Where(@field => @field.CustomFieldSetting != null && criteria.ConfigurationCustomFieldIds.Contains(@field.CustomFieldSetting.Id)).ToList();
+                    .Where(field => field.CustomFieldSetting != null && criteria.ConfigurationCustomFieldIds.Contains(field.CustomFieldSetting.Id)).ToList();
             }
         }
 
@@ -162,7 +162,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
     /// </summary>
     private async Task CloneAssets(int sourceDataContainerId, int newDataContainerId)
     {
-        var assets = await context.Assets.Where(wcf => wcf.DataContainerId == sourceDataContainerId).AsNoTracking().ToListAsync();
+        var assets = await context.Assets.Where(e => e.DataContainerId == sourceDataContainerId).AsNoTracking().ToListAsync();
 
         await context.Assets.AddRangeAsync(assets.Select(e =>
         {

@@ -77,20 +77,20 @@ internal partial class WorksiteRepository : IWorksiteRepository
 
         // Configurations about to be removed are excluded, so assets used only by them count as
         // unused.
-        var usedAssetIs = new HashSet<Guid>(context.Configurations
+        var usedAssetIds = new HashSet<Guid>(context.Configurations
             .Where(c => c.DataContainerId == dataContainerId && !removedConfigurationIds.Contains(c.Id))
             .Select(a => a.AssetId));
         // A configuration changed in this context counts with its new asset, not the stored one.
-        usedAssetIs.AddRange(context.ChangeTracker.Entries<ConfigurationEntity>()
+        usedAssetIds.AddRange(context.ChangeTracker.Entries<ConfigurationEntity>()
             .Where(e => e.State != EntityState.Deleted && e.Entity.DataContainerId == dataContainerId)
             .Select(e => e.Entity.AssetId));
 
         // Assets on the path of a used asset are kept as well, not just the assets configurations
         // point to directly.
-        usedAssetIs.AddRange(context.GetAssetPath(dataContainerId, usedAssetIs).SelectMany(p => p));
+        usedAssetIds.AddRange(context.GetAssetPath(dataContainerId, usedAssetIds).SelectMany(p => p));
 
         var assets = context.Assets
-            .Where(a => a.DataContainerId == dataContainerId && !usedAssetIs.Contains(a.Id)).ToDictionary(a => a.Id);
+            .Where(a => a.DataContainerId == dataContainerId && !usedAssetIds.Contains(a.Id)).ToDictionary(a => a.Id);
         context.Assets.RemoveRange(assets.Values);
     }
 

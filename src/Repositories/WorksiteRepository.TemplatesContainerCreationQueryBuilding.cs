@@ -15,7 +15,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
     {
         public async Task<IEnumerable<Worksite>> GetWorksiteTemplates()
         {
-            var worksitesEntity =  await context.Worksites
+            var worksitesEntities =  await context.Worksites
                 .AsNoTracking()
                 .Include(c => c.Configurations).ThenInclude(c => c.ConfigurationCustomFields).ThenInclude(cf => cf.CustomFieldSetting)
                 .Include(c => c.Configurations).ThenInclude(c => c.Unit)
@@ -27,8 +27,8 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Repositories
                 .Include(c => c.Status)
                 .Where(w => w.DataContainerId == WorksiteConstants.TemplateDataContainerId)
                 .ToListAsync();
-            var quantities = GetQuantitiesByWorksiteEntity(worksitesEntity);
-            return WorksiteEntityMapping.ToDomain(worksitesEntity, quantities, true);
+            var quantities = GetQuantitiesByWorksiteEntity(worksitesEntities);
+            return WorksiteEntityMapping.ToDomain(worksitesEntities, quantities, true);
         }
 
         public async Task CreateDataContainer(int sourceDataContainerId, int newDataContainerId,

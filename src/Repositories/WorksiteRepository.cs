@@ -301,9 +301,9 @@ internal partial class WorksiteRepository(
 		// This is an unmaterialized query, so the lookup is re-run for every stored rerouting;
 		// ToList materializes the stored list before states change.
 		var remainingIds = updatedWorksite.Reroutings.Select(c => c.Id);
-		foreach (var reroutings in foundWorksite.Reroutings.Where(configuration => !remainingIds.Contains(configuration.Id)).ToList())
+		foreach (var rerouting in foundWorksite.Reroutings.Where(r => !remainingIds.Contains(r.Id)).ToList())
 		{
-			context.Entry(reroutings).State = EntityState.Deleted;
+			context.Entry(rerouting).State = EntityState.Deleted;
 		}
 
 		await context.SaveChangesAsync().ConfigureAwait(false);
