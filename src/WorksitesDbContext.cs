@@ -204,8 +204,7 @@ internal class WorksitesDbContext : DbContext
 
         // ReadCommitted is set explicitly so that the isolation level does not depend on the
         // server default.
-        var transaction = await Database.BeginTransactionAsync(IsolationLevel.ReadCommitted);
-        currentTransaction = transaction;
+        currentTransaction = await Database.BeginTransactionAsync(IsolationLevel.ReadCommitted);
 
         return currentTransaction;
     }

@@ -71,11 +71,9 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
             // pair.
             worksite.SetReason(worksiteEntity.Reason.ToDomain(), worksiteEntity.CustomReason);
 
-            var configurations = worksiteEntity.Configurations;
-
             // Configurations go through AddConfiguration, one at a time, so the domain checks
             // apply unless skipped.
-            foreach (var configuration in configurations)
+            foreach (var configuration in worksiteEntity.Configurations)
                 worksite.AddConfiguration(configuration.ToDomain(quantities), skipConfigurationDateRangeValidation);
 
             // Reroutings also pass through the domain method instead of being assigned directly.
@@ -112,7 +110,7 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
 
             if (worksite == null) return null;
 
-            var worksiteEntity = new WorksiteEntity
+            return new WorksiteEntity
             {
                 Id = id,
                 DataContainerId = dataContainerId,
@@ -138,8 +136,6 @@ namespace Lordetro.Aquadvanced.Worksites.Infrastructure.Data.Entities
                 ExternId = worksite.ExternId,
                 IsActive = worksite.IsActive,
             };
-
-            return worksiteEntity;
         }
     }
 }

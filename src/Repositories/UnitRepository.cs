@@ -62,6 +62,6 @@ internal class UnitRepository(WorksitesDbContext context) : IUnitRepository
             // Only units that no configuration references are deleted; a unit still used by a
             // worksite configuration stays in the table even though it is missing from the new
             // list.
-            context.RemoveRange(unitsToRemove.Where(s => !unitsLinkedToWorksiteConfiguration.Contains((int)s.Id)));
+            context.RemoveRange(unitsToRemove.Where(s => !unitsLinkedToWorksiteConfiguration.Contains(s.Id)));
         }
 }

@@ -27,10 +27,9 @@ internal partial class WorksiteRepository : IWorksiteRepository
 
             // Keyed by quantity Id, so each referenced quantity appears once even if several
             // configurations share it.
-            var result = entityStore.Entities.OfType<Quantity>()
+            return entityStore.Entities.OfType<Quantity>()
                 .Where(quantity => quantityIdsInWorksite.Contains(quantity.Id))
                 .ToDictionary(quantityInWorksite => quantityInWorksite.Id, c => c);
-            return result;
         }
 
         private async Task<List<RegisteredConstraint>> GetWorksitesConfigurationsWithinDatesAsync(int dataContainerId, DateTime startDate, DateTime endDate)
@@ -42,7 +41,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
             // Keeps a configuration that overlaps [startDate, endDate] inclusively; a StartDate
             // equal to DateTimeHelper.UtcMinValue or an EndDate equal to
             // DateTimeHelper.UtcMaxValue counts as unbounded on that side.
-            var registeredConstraints = await context.Worksites
+            return await context.Worksites
                 .Where(ws => ws.DataContainerId == dataContainerId)
                 .Include(w => w.Configurations)
                 .Where(wo => wo.Configurations
@@ -70,7 +69,6 @@ internal partial class WorksiteRepository : IWorksiteRepository
                 })
                 .AsNoTracking()
                 .ToListAsync();
-            return registeredConstraints;
         }
 
         private static void ConvertValueFromDisplayUnit(ConfigurationEntity configuration, Dictionary<Guid, Quantity> quantityByQuantityId)
@@ -80,8 +78,7 @@ internal partial class WorksiteRepository : IWorksiteRepository
             {
                 // Constraint values arrive in display units and are converted before storage;
                 // without a matching quantity, the value is stored as received.
-                double? displayValue = quantity.ConvertFromDisplayUnit((double?)configuration.Value);
-                configuration.Value = (decimal?)displayValue;
+                configuration.Value = (decimal?)quantity.ConvertFromDisplayUnit((double?)configuration.Value);
             }
         }
 

@@ -126,7 +126,6 @@ internal partial class WorksiteRepository : IWorksiteRepository
             .AsNoTracking()
             .ToListAsync();
 
-        var constraints = ConfigurationEntityMapping.ToRegisteredConstraints(configurationEntities).AsList();
-        return constraints;
+        return ConfigurationEntityMapping.ToRegisteredConstraints(configurationEntities).AsList();
     }
 }
